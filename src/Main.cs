@@ -1,0 +1,21 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+
+namespace Melveren
+{
+#if WINDOWS || XBOX
+	static class Program
+	{
+		/// <summary>
+		/// The main entry point for the application.
+		/// </summary>
+		static void Main(string[] args)
+		{
+			using (GameMain game = new GameMain())
+			{
+				game.Run();
+			}
+		}
+	}
+#endif
+}
