@@ -11,7 +11,7 @@ namespace Melveren
 		private Color[] m_data;
 		
 		public Texture2D Texture { get {
-			var tex = new Texture2D(m_device, m_width, m_height, m_do_mipmaps ? 0 : 1, ResourceUsage.Tiled, SurfaceFormat.Color);
+			var tex = new Texture2D(m_device, m_width, m_height, m_do_mipmaps, SurfaceFormat.Color);
 			tex.SetData(m_data);
 			if (m_do_mipmaps)
 				tex.GenerateMipMaps(TextureFilter.Linear);

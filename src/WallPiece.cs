@@ -6,7 +6,7 @@ namespace Melveren
 {
     public static class DirectionUtil
     {
-        public static Point ToPoint(Direction dir)
+        public static Point ToPoint(this Direction dir)
         {
             switch(dir)
             {
@@ -18,7 +18,7 @@ namespace Melveren
             return new Point(-1, 0); //whatever
         }
 
-        public static Direction GetSide(Direction dir, bool first_or_second)
+        public static Direction GetSide(this Direction dir, bool first_or_second)
         {
             switch(dir)
             {

@@ -283,7 +283,7 @@ namespace Melveren.UI
 			{
 				byte bkgcol = (byte)((i == m_active_player) ? 150 : 20);
 
-				r.WindowStart(cpos, cpos + bsize, new Color(0, 0, 0, bkgcol));
+				r.WindowStart(cpos, cpos + bsize, new Color(0, 0, 0, (int)bkgcol));
 				cpos += yadd;
 
 				r.WriteLineCentered(PlayerStrings[i], BoardVisualizer.GetPlayerColor((PlayerIndex)i, 0.75f));

@@ -13,6 +13,7 @@ namespace Melveren
     {
         public const int Width = 11;
         public const int Height = 11;
+        public const int Size = 11;
 
         int m_player_count; // max is 4
         int m_piece_count; // max is 4

@@ -245,9 +245,9 @@ namespace Melveren.UI
                     case DrawEventType.FillRect: batch.Draw(m_res.tex_white, ev.fill_rect, ev.color); break;
                     case DrawEventType.DrawText:
                         batch.DrawString(m_res.font_main, ev.draw_text, ev.pos - shadow_offset,
-                            new Color(0, 0, 0, ev.color.A), 0.0f, Vector2.Zero, ev.scale, SpriteEffects.None, 0.0f);
+                            new Color(0, 0, 0, (int)ev.color.A), 0.0f, Vector2.Zero, ev.scale, SpriteEffects.None, 0.0f);
                         batch.DrawString(m_res.font_main, ev.draw_text, ev.pos + shadow_offset,
-                            new Color(0, 0, 0, ev.color.A), 0.0f, Vector2.Zero, ev.scale, SpriteEffects.None, 0.0f);
+                            new Color(0, 0, 0, (int)ev.color.A), 0.0f, Vector2.Zero, ev.scale, SpriteEffects.None, 0.0f);
                         batch.DrawString(m_res.font_main, ev.draw_text, ev.pos, ev.color,
                             0.0f, Vector2.Zero, ev.scale, SpriteEffects.None, 0.0f);
                         break;

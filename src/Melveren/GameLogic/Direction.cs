@@ -1,0 +1,10 @@
+namespace Melveren
+{
+    public enum Direction
+    {
+        Left,
+        Right,
+        Up,
+        Down,
+    }
+}
