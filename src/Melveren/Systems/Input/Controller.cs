@@ -146,14 +146,14 @@ namespace Melveren
                 m_mouse_drag = Vector2.Zero;
             }
 
-            int last_wheel_val = m_mouse_buttons_last.wheel_value;
+            int last_wheel_val = m_mouse_buttons.wheel_value;
             m_mouse_buttons_last = m_mouse_buttons;
             if ( WindowActive )
             {
                 m_mouse_buttons.left = mouse_state.LeftButton;
                 m_mouse_buttons.right = mouse_state.RightButton;
-                m_mouse_buttons.wheel_up = mouse_state.ScrollWheelValue < last_wheel_val;
-                m_mouse_buttons.wheel_down = mouse_state.ScrollWheelValue > last_wheel_val;
+                m_mouse_buttons.wheel_up = mouse_state.ScrollWheelValue > last_wheel_val;
+                m_mouse_buttons.wheel_down = mouse_state.ScrollWheelValue < last_wheel_val;
                 m_mouse_buttons.wheel_value = mouse_state.ScrollWheelValue;
             }
             else
