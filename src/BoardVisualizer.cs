@@ -87,7 +87,7 @@ namespace Melveren
 			get {
 				return Matrix.CreatePerspectiveFieldOfView(
 					MathHelper.ToRadians(50),
-					(float)m_res.graphics.GraphicsDevice.DisplayMode.Width / (float)m_res.graphics.GraphicsDevice.DisplayMode.Height,
+					m_res.graphics.GraphicsDevice.Viewport.AspectRatio,
 					0.1f, 100.0f
 				);
 			}

@@ -206,7 +206,7 @@ namespace Melveren.UI
         // center and move "pen" down
         public Rectangle DrawIconAndTextCentered(Texture2D texture, string txt, Color col, float scale)
         {
-            float width = texture.Width * scale;
+            float width = (texture.Width + m_res.font_main.MeasureString(txt).X) * scale;
             float px = m_window.write_pos.X + (m_window.Width - width) / 2.0f;
             float py = m_window.write_pos.Y;
 
