@@ -82,7 +82,7 @@ namespace Melveren
 			}
 		}
 
-		public Matrix ProjisionMatrix
+		public Matrix ProjectionMatrix
 		{
 			get {
 				return Matrix.CreatePerspectiveFieldOfView(
@@ -290,7 +290,7 @@ namespace Melveren
 		public void Render(GraphicsDeviceManager graphics)
 		{
 			Matrix camera_mtx = this.CameraMatrix;
-			Matrix proj_mtx = this.ProjisionMatrix;
+			Matrix proj_mtx = this.ProjectionMatrix;
 
 			graphics.GraphicsDevice.RenderState.AlphaBlendEnable = false;
 			graphics.GraphicsDevice.RenderState.SourceBlend = Blend.SourceAlpha;

@@ -10,14 +10,14 @@ namespace Melveren
 
 		public bool Finished {
 			get {
-                Point dest_pos, ang;
+                Point dest_pos, dir;
                 int count;
-                GetGoalPieces(Player, out dest_pos, out ang, out count);
+                GetGoalPieces(Player, out dest_pos, out dir, out count);
 
-                if (ang.X == 0 && Position.X == dest_pos.X)
+                if (dir.X == 0 && Position.X == dest_pos.X)
                     return true;
 
-                if (ang.Y == 0 && Position.Y == dest_pos.Y)
+                if (dir.Y == 0 && Position.Y == dest_pos.Y)
                     return true;
 
                 return false;

@@ -184,7 +184,7 @@ namespace Melveren.UI
 				if (m_move_pause <= 0)
 				{
 					PointUtil.Add(ref ActivePlayer.PiecePosition, move_dir);
-					m_move_pause = GamePauseL;
+					m_move_pause = MovePauseTime;
 				}
 			}
 			else
@@ -487,7 +487,7 @@ namespace Melveren.UI
 			var nearv = new Vector3(mousevec.X, mousevec.Y, 0);
 			var farv = new Vector3(mousevec.X, mousevec.Y, 1);
 
-			var proj = m_game_res.board_vis.ProjisionMatrix;
+			var proj = m_game_res.board_vis.ProjectionMatrix;
 			var view = m_game_res.board_vis.CameraMatrix;
 			var world = Matrix.Identity;
 
@@ -537,6 +537,6 @@ namespace Melveren.UI
 			return rpos;
 		}
 
-		private const float GamePauseL = 0.2f;
+		private const float MovePauseTime = 0.2f;
 	}
 }

@@ -29,9 +29,9 @@ namespace Melveren.UI
 
 			try
 			{
-				using (StorageContainer op = dev.OpenContainer("Melveren"))
+				using (StorageContainer container = dev.OpenContainer("Melveren"))
 				{
-					string file = Path.Combine(op.Path, "save.dat");
+					string file = Path.Combine(container.Path, "save.dat");
 					using (var fh = new BinaryReader(File.Open(file, FileMode.Open)))
 					{
 						has_computer_ai = fh.ReadBoolean();
@@ -55,9 +55,9 @@ namespace Melveren.UI
 
 			try
 			{
-				using (StorageContainer op = dev.OpenContainer("Melveren"))
+				using (StorageContainer container = dev.OpenContainer("Melveren"))
 				{
-					string file = Path.Combine(op.Path, "save.dat");
+					string file = Path.Combine(container.Path, "save.dat");
 					using (var fh = new BinaryWriter(File.Open(file, FileMode.Create)))
 					{
 						fh.Write(has_computer_ai);

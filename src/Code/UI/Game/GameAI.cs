@@ -347,16 +347,16 @@ namespace Melveren.UI {
 				m_skipper_piece.Init(m_temp_points.Count);
 				while (!m_skipper_piece.Done) {
 					
-					GameAIMove state_copy = new GameAIMove();
-					state_copy.player = state.plr;
-					state_copy.index = i;
-					state_copy.position = m_temp_points[m_skipper_piece.Next()];
+					GameAIMove piece_move = new GameAIMove();
+					piece_move.player = state.plr;
+					piece_move.index = i;
+					piece_move.position = m_temp_points[m_skipper_piece.Next()];
 
 					// Found, add it
-					dest.Add(state_copy);
+					dest.Add(piece_move);
 
 					// Add an area near their current local area as the next candidate
-					FillCanTest(state_copy.position.X, state_copy.position.Y, 4, 4);
+					FillCanTest(piece_move.position.X, piece_move.position.Y, 4, 4);
 				}
 			}
 
@@ -408,14 +408,14 @@ namespace Melveren.UI {
 					// Test if this is on an interesting position
 					if (m_temp_can_test[wp.Position.X, wp.Position.Y] && wp.ValidOnBoard(m_ai_board)) {
 						// Placeable
-						GameAIMove gam2 = new GameAIMove();
-						gam2.player = state.plr;
-						gam2.wall_instead_of_piece = true;
-						gam2.index = wall_id;
-						gam2.angle = wp.Angle;
-						gam2.position = wp.Position;
+						GameAIMove wall_move = new GameAIMove();
+						wall_move.player = state.plr;
+						wall_move.wall_instead_of_piece = true;
+						wall_move.index = wall_id;
+						wall_move.angle = wp.Angle;
+						wall_move.position = wp.Position;
 					
-						dest.Add(gam2);
+						dest.Add(wall_move);
 
 						// Early out for top-level exceeds
 						if (dest.Count >= MaxBranchesPerLevel) {
