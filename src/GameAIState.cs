@@ -1,15 +1,16 @@
 using System;
 using System.Collections.Generic;
+using Microsoft.Xna.Framework;
 
 namespace Melveren.UI
 {
     public class GameAIState
     {
-        public Microsoft.Xna.Framework.PlayerIndex plr;
+        public PlayerIndex plr;
         public int[][] plr_inv;
         public BoardState board_state;
 
-        public Microsoft.Xna.Framework.PlayerIndex NextPlayer { get { return (Microsoft.Xna.Framework.PlayerIndex) (((int)plr + 1) % plr_inv.Length); } }
+        public PlayerIndex NextPlayer { get { return (PlayerIndex)(((int)plr + 1) % plr_inv.Length); } }
 
         public List<GameAIMove> successors = new List<GameAIMove>();
 
@@ -30,11 +31,7 @@ namespace Melveren.UI
         public void CopyInventory(PlayerInventory[] from)
         {
             for(int i = 0; i < plr_inv.Length; i++)
-            {
-                var oinv = from[i].PieceCount;
-                var myinv = plr_inv[i];
-                Array.Copy(oinv, myinv, myinv.Length);
-            }
+                Array.Copy(from[i].PieceCount, plr_inv[i], plr_inv[i].Length);
         }
     }
 

@@ -39,7 +39,7 @@ namespace Melveren
 			default: startPos = new Point(0, 10); dir = new Point(1, 0); length = 11; break;
 			}
 			
-			int relative_pos = (int)((1 + piece_idx) * ((float)length / (float)(total_pieces + 1)));
+			int relative_pos = (int)((1 + piece_idx) * ((float)length / (total_pieces + 1)));
 			Position = PointUtil.Add(startPos, PointUtil.Scale(dir, relative_pos));
 		}
 	

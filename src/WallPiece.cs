@@ -69,8 +69,8 @@ namespace Melveren
             get { return ((m_angle & 1) == 0) ? m_vert_walls.Length : m_horiz_walls.Length; }
         }
 
-        public int HorizWallCount { get { return m_horiz_walls.Length;; } }
-        public int VertWallCount { get { return m_vert_walls.Length;; } }
+        public int HorizWallCount { get { return m_horiz_walls.Length; } }
+        public int VertWallCount { get { return m_vert_walls.Length; } }
         public int IntersectionCount { get { return m_intersections.Length; } }
 
         public int Angle

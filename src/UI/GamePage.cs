@@ -281,9 +281,9 @@ namespace Melveren.UI
 
 			for (int i = 0; i < m_game_res.board.PlayerCount; ++i)
 			{
-				byte bkgcol = (byte)((i == m_active_player) ? 150 : 20);
+				int bkgcol = (i == m_active_player) ? 150 : 20;
 
-				r.WindowStart(cpos, cpos + bsize, new Color(0, 0, 0, (int)bkgcol));
+				r.WindowStart(cpos, cpos + bsize, new Color(0, 0, 0, bkgcol));
 				cpos += yadd;
 
 				r.WriteLineCentered(PlayerStrings[i], BoardVisualizer.GetPlayerColor((PlayerIndex)i, 0.75f));

@@ -46,7 +46,7 @@ namespace Melveren
                 PlayerPiece piece = pieces[i_piece];
                 if (piece.Finished)
                     continue;
-                if (check_plr != null && (check_plr.GetValueOrDefault() != piece.Player || check_plr == null))
+                if (check_plr != null && check_plr != piece.Player)
                     return false;
                 check_plr = piece.Player;
             }
@@ -174,7 +174,7 @@ namespace Melveren
             PlayerIndex? hit = GetPlayerAt(to);
             if (hit != null)
             {
-                if (hit.GetValueOrDefault() == plr && hit != null)
+                if (hit == plr)
                 {
                     // we would bump ourselves!
                     return;
@@ -225,7 +225,7 @@ namespace Melveren
                     int tt = m_testfill_table[to_p.X, to_p.Y];
                     if (tt == 0 || t+1 < tt)
                     {
-                        m_testfill_table[to_p.X, to_p.Y] = (byte)(t + 1);
+                        m_testfill_table[to_p.X, to_p.Y] = t + 1;
                         m_testfill_todo.Push(to_p);
                     }
                 }

@@ -38,7 +38,7 @@ namespace Melveren
             int a = m_random.Next(1, 14);
             int b = m_random.Next(1, 8);
             int c = m_random.Next(1, 6);
-            m_skip = (a) * elements * elements + (b) * elements + (c);
+            m_skip = a * elements * elements + b * elements + c;
             m_skip &= 0x3FFFFFFF; // limit to a positive number
             // a multiple of the prime would never move to another element
             if (m_skip % m_prime == 0)

@@ -95,9 +95,9 @@ namespace Melveren.UI
 
         public void Render()
         {
-            Microsoft.Xna.Framework.Graphics.Viewport viewport = m_res.graphics.GraphicsDevice.Viewport;
-            float scale_x = (float)viewport.Width / 800.0f;
-            float scale_y = (float)m_res.graphics.GraphicsDevice.Viewport.Height / 600.0f;
+            Viewport viewport = m_res.graphics.GraphicsDevice.Viewport;
+            float scale_x = viewport.Width / 800.0f;
+            float scale_y = viewport.Height / 600.0f;
             var transform = Matrix.CreateScale(scale_x,scale_y, 1.0f);
 
             m_res.controller.MousePosScale = new Vector2(1.0f/scale_x,1.0f/scale_y);

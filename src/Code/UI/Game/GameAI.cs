@@ -118,7 +118,7 @@ namespace Melveren.UI {
 			m_final_move = null;
 
 			// Run the search
-			float value = AlphaBetaNegamax(top_level_state, MaxDepth);
+			AlphaBetaNegamax(top_level_state, MaxDepth);
 			
 			// Restore order
 			lock (this) {
@@ -302,7 +302,7 @@ namespace Melveren.UI {
 
 			float unit = (1.0f / 121.0f);
 
-			float new_dist = (float) best_dist * unit;
+			float new_dist = best_dist * unit;
 			return 1.0f - new_dist;
 		}
 
@@ -377,7 +377,7 @@ namespace Melveren.UI {
 			//
 
 			// Walls go after the pieces, so we will be skipped on max branches exceeded
-			m_skipper_piece.Init(Melveren.UI.GamePage.WallPieces.Length);
+			m_skipper_piece.Init(GamePage.WallPieces.Length);
 			while (!m_skipper_piece.Done) {
 				int wall_id = m_skipper_piece.Next();
 
