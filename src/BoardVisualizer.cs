@@ -12,8 +12,8 @@ namespace Melveren
 		#region Local Constants
 		const float PieceSize = 1.0f;
 		const float PieceScale = PieceSize / 100.0f;
-		const float CenterOffsetX = -11.0f * PieceSize * 0.5f;
-		const float CenterOffsetY = -11.0f * PieceSize * 0.5f;
+		const float CenterOffsetX = -Board.Width * PieceSize * 0.5f;
+		const float CenterOffsetY = -Board.Height * PieceSize * 0.5f;
 		const float CameraRotSpeed = 40.0f;
 		const float CameraTiltSpeed = 40.0f;
 		const float CameraRotSpeedMouse = 10.0f;
@@ -65,10 +65,10 @@ namespace Melveren
 			}
 		}
 		
-		VelObj[,] m_vis_tile = new VelObj[11, 11];
-		VelObj[,] m_vis_wall_horiz = new VelObj[11, 12];
-		VelObj[,] m_vis_wall_vert = new VelObj[12, 11];
-		VelObj[,] m_vis_isect = new VelObj[12, 12];
+		VelObj[,] m_vis_tile = new VelObj[Board.Width, Board.Height];
+		VelObj[,] m_vis_wall_horiz = new VelObj[Board.Width, Board.Height + 1];
+		VelObj[,] m_vis_wall_vert = new VelObj[Board.Width + 1, Board.Height];
+		VelObj[,] m_vis_isect = new VelObj[Board.Width + 1, Board.Height + 1];
 		#endregion
 
 		#region Public Properties & Fields
@@ -103,13 +103,13 @@ namespace Melveren
 			m_board = board;
 			m_res = res;
 			
-			for (int y = 0; y <= 11; ++y) {
-			    for (int x = 0; x <= 11; ++x) {
-			        if (x < 11 && y < 11)
+			for (int y = 0; y <= Board.Height; ++y) {
+			    for (int x = 0; x <= Board.Width; ++x) {
+			        if (x < Board.Width && y < Board.Height)
 			            m_vis_tile[x, y] = new VelObj(HiddenY);
-			        if (x < 11)
+			        if (x < Board.Width)
 			            m_vis_wall_horiz[x, y] = new VelObj(HiddenY);
-			        if (y < 11)
+			        if (y < Board.Height)
 			            m_vis_wall_vert[x, y] = new VelObj(HiddenY);
 			        m_vis_isect[x , y] = new VelObj(HiddenY);
 			    }
@@ -223,16 +223,16 @@ namespace Melveren
 		}
 
 		void UpdateVisible(float delta_t) {
-		    for (int y = 0; y <= 11; ++y) {
-		        for (int x = 0; x <= 11; ++x) {
-		            if (x < 11 && y < 11) {
+		    for (int y = 0; y <= Board.Height; ++y) {
+		        for (int x = 0; x <= Board.Width; ++x) {
+		            if (x < Board.Width && y < Board.Height) {
 		                DoVisFall(
 		                    x, y, BoardVisible, delta_t,
 		                    ref m_vis_tile[x, y], false
 		                );
 		            }
 
-		            if (x < 11) {
+		            if (x < Board.Width) {
 		                bool going_to_visible = BoardVisible && m_board.wall_horiz[x, y];
 		                DoVisFall(
 		                    x, y, going_to_visible, delta_t,
@@ -240,7 +240,7 @@ namespace Melveren
 		                );
 		            }
 
-		            if (y < 11) {
+		            if (y < Board.Height) {
 		                bool going_to_visible = BoardVisible && m_board.wall_vert[x, y];
 		                DoVisFall(
 		                    x, y, going_to_visible, delta_t,
@@ -301,8 +301,8 @@ namespace Melveren
 			
 			RenderBackground(graphics.GraphicsDevice, ref proj_mtx);
 
-			for (int cy = 0; cy < 11; ++cy) {
-				for (int cx = 0; cx < 11; ++cx) {
+			for (int cy = 0; cy < Board.Height; ++cy) {
+				for (int cx = 0; cx < Board.Width; ++cx) {
 						Vector3 pos;
 						TilePosition(out pos, cx, cy);
 
@@ -313,8 +313,8 @@ namespace Melveren
 				}
 			}
 
-			for (int cy = 0; cy <= 11; ++cy) {
-				for (int cx = 0; cx < 11; ++cx) {
+			for (int cy = 0; cy <= Board.Height; ++cy) {
+				for (int cx = 0; cx < Board.Width; ++cx) {
 					if (m_board.wall_horiz[cx, cy]) {
 						Vector3 pos;
 						WallHorizPosition(out pos, cx, cy);
@@ -327,8 +327,8 @@ namespace Melveren
 				}
 			}
 
-			for (int cy = 0; cy < 11; ++cy) {
-				for (int cx = 0; cx <= 11; ++cx) {
+			for (int cy = 0; cy < Board.Height; ++cy) {
+				for (int cx = 0; cx <= Board.Width; ++cx) {
 					if (m_board.wall_vert[cx, cy]) {
 						Vector3 pos;
 						WallVertPosition(out pos, cx, cy);
@@ -341,8 +341,8 @@ namespace Melveren
 				}
 			}
 
-			for (int iy = 0; iy <= 11; ++iy) {
-				for (int ix = 0; ix <= 11; ++ix) {
+			for (int iy = 0; iy <= Board.Height; ++iy) {
+				for (int ix = 0; ix <= Board.Width; ++ix) {
 					if (m_board.filled_intersection[ix, iy]) {
 						Vector3 pos;
 						WallCornerPosition(out pos, ix, iy);

@@ -32,11 +32,11 @@ namespace Melveren
 			Point startPos, dir;
 			int length;
 			switch (plr) {
-			case PlayerIndex.Two:   startPos = new Point(0, 0); dir = new Point(1, 0); length = 11; break;
-			case PlayerIndex.Three: startPos = new Point(0, 0); dir = new Point(0, 1); length = 11; break;
-			case PlayerIndex.Four:  startPos = new Point(10, 0); dir = new Point(0, 1); length = 11; break;
+			case PlayerIndex.Two:   startPos = new Point(0, 0); dir = new Point(1, 0); length = Board.Width; break;
+			case PlayerIndex.Three: startPos = new Point(0, 0); dir = new Point(0, 1); length = Board.Height; break;
+			case PlayerIndex.Four:  startPos = new Point(10, 0); dir = new Point(0, 1); length = Board.Height; break;
 			case PlayerIndex.One:
-			default: startPos = new Point(0, 10); dir = new Point(1, 0); length = 11; break;
+			default: startPos = new Point(0, 10); dir = new Point(1, 0); length = Board.Width; break;
 			}
 			
 			int relative_pos = (int)((1 + piece_idx) * ((float)length / (total_pieces + 1)));
@@ -46,11 +46,11 @@ namespace Melveren
 		public static void GetGoalPieces(PlayerIndex plr, out Point start_pos, out Point dir, out int len)
 		{
 			switch (plr) {
-			case PlayerIndex.Two:   start_pos = new Point(0, 10); dir = new Point(1, 0); len = 11; break;
-			case PlayerIndex.Three: start_pos = new Point(10, 0); dir = new Point(0, 1); len = 11; break;
-			case PlayerIndex.Four:  start_pos = new Point(0, 0); dir = new Point(0, 1); len = 11; break;
+			case PlayerIndex.Two:   start_pos = new Point(0, 10); dir = new Point(1, 0); len = Board.Width; break;
+			case PlayerIndex.Three: start_pos = new Point(10, 0); dir = new Point(0, 1); len = Board.Height; break;
+			case PlayerIndex.Four:  start_pos = new Point(0, 0); dir = new Point(0, 1); len = Board.Height; break;
 			case PlayerIndex.One:
-			default: start_pos = new Point(0, 0); dir = new Point(1, 0); len = 11; break;
+			default: start_pos = new Point(0, 0); dir = new Point(1, 0); len = Board.Width; break;
 			}
 		}
 	}

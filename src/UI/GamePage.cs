@@ -354,7 +354,7 @@ namespace Melveren.UI
 
 		private bool PlayerHasPiece(PlayerIndex plr, GamePieces piece)
 		{
-			if ((int)piece < 9)
+			if (piece < GamePieces.Button1)
 			{
 				return m_players[(int)plr].PieceCount[(int)piece] > 0;
 			}
@@ -386,17 +386,17 @@ namespace Melveren.UI
 		private WallPiece GetWallPiece(GamePieces piece)
 		{
 			int index = (int)piece;
-			return (index < 9) ? WallPieces[index] : null;
+			return (piece < GamePieces.Button1) ? WallPieces[index] : null;
 		}
 
 		// return null if this piece type is a wall, or if the player's piece
 		// is not on the board or has already finished
 		private PlayerPiece GetPlayerPiece(PlayerIndex plr, GamePieces piece)
 		{
-			if ((int)piece < 9)
+			if (piece < GamePieces.Button1)
 				return null;
 
-			var plr_piece = m_game_res.board.GetPiece(plr, (int)piece - 9);
+			var plr_piece = m_game_res.board.GetPiece(plr, piece - GamePieces.Button1);
 			if (plr_piece == null || plr_piece.Finished)
 				return null;
 
@@ -407,8 +407,8 @@ namespace Melveren.UI
 		private void ValidatePosition()
 		{
 			Point pos = ActivePlayer.PiecePosition;
-			var max = 11;
-			if ((int)ActivePlayer.ActivePiece >= 9)
+			var max = Board.Size;
+			if (ActivePlayer.ActivePiece >= GamePieces.Button1)
 			{
 				max--;
 			}
@@ -524,13 +524,13 @@ namespace Melveren.UI
 				return null;
 			if (wall_mode)
 			{
-				if (rpos.X > 11 || rpos.Y > 11)
+				if (rpos.X > Board.Size || rpos.Y > Board.Size)
 					return null;
 			}
 
 			if (!wall_mode)
 			{
-				if (rpos.X >= 11 || rpos.Y >= 11)
+				if (rpos.X >= Board.Size || rpos.Y >= Board.Size)
 					return null;
 			}
 

@@ -53,9 +53,9 @@ namespace Melveren
             return true;
         } }
 
-        public bool[,] wall_horiz = new bool[11 + 1 - 1, 11 + 1];
-        public bool[,] wall_vert = new bool[11 + 1, 11 + 1 - 1];
-        public bool[,] filled_intersection = new bool[11 + 1, 11 + 1];
+        public bool[,] wall_horiz = new bool[Width, Height + 1];
+        public bool[,] wall_vert = new bool[Width + 1, Height];
+        public bool[,] filled_intersection = new bool[Width + 1, Height + 1];
 
         BoardState m_undo = new BoardState();
 
@@ -201,7 +201,7 @@ namespace Melveren
         }
 
         Stack<Point> m_testfill_todo = new Stack<Point>();
-        int[,] m_testfill_table = new int[11,11];
+        int[,] m_testfill_table = new int[Width, Height];
 
         public int DistanceToHorizLine(int dest_y, PlayerPiece piece)
         {
@@ -235,7 +235,7 @@ namespace Melveren
             // which is the end distance they're left at
             Point plr_goal; Point plr_step; int plr_piece_count;
             PlayerPiece.GetGoalPieces(piece.Player, out plr_goal, out plr_step, out plr_piece_count);
-            int best_num = 11*11;
+            int best_num = Width * Height;
             while (plr_piece_count -- > 0)
             {
                 int curr_num = m_testfill_table[plr_goal.X, plr_goal.Y];

@@ -11,10 +11,10 @@ namespace Melveren
     public class BoardState
     {
         List<Point> m_pieces = new List<Point>(); // can be 16
-        bool[,] m_wall_horiz = new bool[11 + 1 - 1, 11 + 1];
-        bool[,] m_wall_vert = new bool[11 + 1, 11 + 1 - 1];
+        bool[,] m_wall_horiz = new bool[Board.Width, Board.Height + 1];
+        bool[,] m_wall_vert = new bool[Board.Width + 1, Board.Height];
         // 1 per intersection
-        bool[,] m_filled_intersection = new bool[11 + 1, 11 + 1];
+        bool[,] m_filled_intersection = new bool[Board.Width + 1, Board.Height + 1];
 
         public void CopyFrom(Board b)
         {

@@ -35,7 +35,7 @@ namespace Melveren.UI {
 
 		// Internal state (temporaries)
 		private List<Point> m_temp_points = new List<Point>();
-		private bool[,] m_temp_can_test = new bool[12, 12];
+		private bool[,] m_temp_can_test = new bool[Board.Width + 1, Board.Height + 1];
 		private RandomSkipper m_skipper_piece = new RandomSkipper();
 		private RandomSkipper m_skipper_xy = new RandomSkipper();
 		private int m_current_depth;
@@ -361,12 +361,12 @@ namespace Melveren.UI {
 			}
 
 			// Add where the walls are (with a small area)
-			for (int y = 0; y <= 11; y++) {
-				for (int x = 0; x <= 11; x++) {
-					if (x < 11 && m_ai_board.wall_horiz[x, y]) {
+			for (int y = 0; y <= Board.Height; y++) {
+				for (int x = 0; x <= Board.Width; x++) {
+					if (x < Board.Width && m_ai_board.wall_horiz[x, y]) {
 						FillCanTest(x, y, 4, 4);
 					}
-					if (y < 11 && m_ai_board.wall_vert[x, y]) {
+					if (y < Board.Height && m_ai_board.wall_vert[x, y]) {
 						FillCanTest(x, y, 4, 4);
 					}
 				}
@@ -389,8 +389,8 @@ namespace Melveren.UI {
 
 				// Trim the amount of wall placements to a resonable total
 				int curr_branch_count = 0;
-				int max_x = 12; // We can fit on the tile as well so +1
-				int max_y = 12; // We can fit on the tile as well so +1
+				int max_x = Board.Width + 1; // We can fit on the tile as well so +1
+				int max_y = Board.Height + 1; // We can fit on the tile as well so +1
 
 				// Wall skipper
 				m_skipper_xy.Init(max_x * max_y * num_angles);
